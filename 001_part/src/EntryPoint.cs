@@ -46,15 +46,15 @@ public class EntryPoint
 					intParameter.Value = 0;
 					// The change is reported to the effect after the new value is set.
 					intParameter.ParameterChanged();
-					bool pluginWasEnabled = effect.Bypass;
+					bool wasBypassed = effect.Bypass;
 					// A result of true means the effect was not bypassed before and has now been
 					// bypassed, with the cursor moved to its event.
-					if (!pluginWasEnabled)
+					if (!wasBypassed)
 					{
 						vegas.Cursor = evt.Start;
 						effect.Bypass = true;
 					}
-					SaveResult(!pluginWasEnabled);
+					SaveResult(!wasBypassed);
 					// Only the first effect with a non-zero value is handled. If none matches,
 					// nothing is written to the registry.
 					return;
