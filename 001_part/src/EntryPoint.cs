@@ -26,8 +26,7 @@ public class EntryPoint
 		foreach (Track tr in pr.Tracks) {
 			if (tr == null || !tr.IsVideo())
 				continue;
-			VideoTrack vtr = (VideoTrack)tr;
-			foreach (TrackEvent evt in vtr.Events) {
+			foreach (TrackEvent evt in tr.Events) {
 				if (evt == null || !evt.IsVideo())
 					continue;
 				VideoEvent vevt = (VideoEvent)evt;

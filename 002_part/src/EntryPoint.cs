@@ -28,9 +28,7 @@ public class EntryPoint
 			{
 				if (track != null && track.IsVideo())
 				{
-					VideoTrack videoTrack = (VideoTrack)track;
-
-					foreach (TrackEvent trackEvent in videoTrack.Events)
+					foreach (TrackEvent trackEvent in track.Events)
 					{
 						if (trackEvent != null && trackEvent.IsVideo())
 						{
